@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class IRDSBackFireFinder : MonoBehaviour {
+    private void OnDrawGizmos() {
+    }
+
+
+}
