@@ -1,0 +1,5 @@
+using UnityEngine;
+
+//! Marks the point of a car that IRDSCarCamera looks up.
+public class IRDSObjectDepthPointFinder : MonoBehaviour {
+}
