@@ -1,23 +1,29 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 public class IRDSCarControllerAI : MonoBehaviour {
     public int racePosition; //! written by IRDSStatistics
     public string al = ""; //! custom driver name
 
+    private float raceStartTime;
     private float startTime;
     private int lap = 1;
     private bool endRace;
     private float totalTime;
     private int position;
+    private int lastWaypoint;
 
     public IRDSCarControllInput GetCarInputs() {
         return GetComponent<IRDSCarControllInput>();
     }
 
+    //! Start of the race and of the first lap
     public void SetStartTime(float time) {
+        raceStartTime = time;
         startTime = time;
     }
 
+    //! Start of the current lap
     public float GetStartTime() {
         return startTime;
     }
@@ -34,6 +40,7 @@ public class IRDSCarControllerAI : MonoBehaviour {
         return totalTime;
     }
 
+    //! Progress on the track, lower ahead
     public int GetPosition() {
         return position;
     }
@@ -43,6 +50,26 @@ public class IRDSCarControllerAI : MonoBehaviour {
     }
 
     public float GetEllapsedTime() {
-        return Time.time - startTime;
+        return endRace ? totalTime : Time.time - raceStartTime;
+    }
+
+    //! Counts the laps on the racing line: the nearest waypoint falling back from the end of the lap to its beginning is the line crossed.
+    private void Update() {
+        if (!IRDSStatistics.GetCanRace() || endRace)
+            return;
+        List<Transform> waypoints = IRDSWPManager.RacingLineWaypoints;
+        int waypoint = IRDSWPManager.GetNearWaytpointTrackLimit(transform, waypoints, false);
+        if (waypoint < lastWaypoint - waypoints.Count / 2) {
+            if (lap >= IRDSStatistics.GetTotalLaps()) {
+                endRace = true;
+                totalTime = Time.time - raceStartTime;
+            }
+            else {
+                lap++;
+            }
+            startTime = Time.time;
+        }
+        lastWaypoint = waypoint;
+        position = -((endRace ? lap : lap - 1) * waypoints.Count + waypoint);
     }
 }
