@@ -1,0 +1,236 @@
+// The start of the IRDS scripts outside Unity. It does the engine's and the scene's part, and no more:
+// builds a race scene in code, processes the track as Unity's editor does when the IRDSManager object
+// is selected, then plays frames at a fixed step through GameObject.SendMessage, drives the cars as
+// their drivers would, and prints what the scripts computed.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public static class RaceExample {
+    public const float Step = 0.02f;
+
+    //! A closed loop: the start straight north, a wide right bend, a left kink, a right bend,
+    //! the back straight south over a rise, a tight right bend, and the straight west back to the start.
+    public static readonly Vector3[] TrackMarkers = {
+        new Vector3(0, 0, 0), new Vector3(0, 0, 70), new Vector3(0, 0, 140), new Vector3(25, 0, 190),
+        new Vector3(80, 0, 200), new Vector3(130, 0, 215), new Vector3(180, 0, 215), new Vector3(220, 0, 190),
+        new Vector3(235, 4, 130), new Vector3(235, 8, 70), new Vector3(230, 4, 10), new Vector3(200, 0, -30),
+        new Vector3(150, 0, -40), new Vector3(80, 0, -45), new Vector3(30, 0, -40), new Vector3(5, 0, -20)
+    };
+    public static readonly Vector3[] PitMarkers = {
+        new Vector3(-12, 0, 10), new Vector3(-12, 0, 50), new Vector3(-12, 0, 90), new Vector3(-12, 0, 130)
+    };
+
+    //! The track: IRDSManager and IRDSWPManager with their marker roots.
+    public static IRDSWPManager BuildTrack(int segmentCount) {
+        GameObject managerObject = new GameObject("IRDSManager");
+        managerObject.AddComponent<IRDSManager>().Ff = 12;
+        IRDSWPManager manager = managerObject.AddComponent<IRDSWPManager>();
+        manager.ExtraRoots = new Transform[0];
+        manager.CenterMarkerRoot = MarkerRoot("CenterMarkers", TrackMarkers);
+        manager.RacingLineMarkerRoot = MarkerRoot("RacingLineMarkers", TrackMarkers);
+        manager.PitMarkerRoot = MarkerRoot("PitMarkers", PitMarkers);
+        manager.BoundaryRoot = new GameObject("Boundary");
+        manager.BoundaryLeftRoot = new GameObject("BoundaryLeft");
+        manager.AuxiliaryRoot = new GameObject("Auxiliary");
+        manager.SegmentCount = segmentCount;
+        manager.processAllData = true;
+        manager.ApplyBanking = true;
+        manager.HasPitLane = true;
+        manager.PitStartWaypoint = segmentCount - 10;
+        manager.PitEndWaypoint = 30;
+        manager.WaypointMesh = new Mesh();
+        manager.WaypointMaterial = new Material(Shader.Find("Diffuse"));
+        return manager;
+    }
+
+    public static GameObject MarkerRoot(string name, Vector3[] positions) {
+        GameObject root = new GameObject(name);
+        for (int i = 0; i < positions.Length; i++) {
+            GameObject marker = new GameObject("Marker_" + i);
+            marker.AddComponent<IRDSMarker>();
+            marker.transform.position = positions[i];
+            marker.transform.parent = root.transform;
+        }
+        return root;
+    }
+
+    //! A car with its driver, drivetrain, body, drag, anti-roll bar, depth point and camera positions.
+    public static GameObject BuildCar(string name, string driver) {
+        GameObject car = new GameObject(name);
+        car.AddComponent<IRDSCarControllInput>();
+        car.AddComponent<IRDSCarControllerAI>().al = driver;
+        car.AddComponent<IRDSDrivetrain>();
+        car.AddComponent<Rigidbody>().mass = 1200;
+        car.AddComponent<IRDSAerodynamicResistance>();
+        IRDSAntiRollBar antiRollBar = car.AddComponent<IRDSAntiRollBar>();
+        antiRollBar.leftWheel = Child(car, "WheelFL", new Vector3(-0.8f, 0.3f, 1.3f)).AddComponent<IRDSWheel>();
+        antiRollBar.rightWheel = Child(car, "WheelFR", new Vector3(0.8f, 0.3f, 1.3f)).AddComponent<IRDSWheel>();
+        Child(car, "DepthPoint", new Vector3(0, 0.3f, 1.3f)).AddComponent<IRDSObjectDepthPointFinder>();
+        CameraPosition(car, "ExteriorViewFar", new Vector3(0, 2, -6), 6);
+        CameraPosition(car, "Hood", new Vector3(0, 1.2f, 0.8f), 0);
+        CameraPosition(car, "Driver", new Vector3(-0.4f, 1.1f, -0.2f), 0);
+        return car;
+    }
+
+    static GameObject Child(GameObject parent, string name, Vector3 localPosition) {
+        GameObject child = new GameObject(name);
+        child.transform.parent = parent.transform;
+        child.transform.localPosition = localPosition;
+        return child;
+    }
+
+    static void CameraPosition(GameObject car, string name, Vector3 localPosition, float followDistance) {
+        IRDSCameraPosition position = Child(car, name, localPosition).AddComponent<IRDSCameraPosition>();
+        position.followDistance = followDistance;
+        position.heightOffset = 2;
+        position.heightDamping = 3;
+        position.rotationDamping = 3;
+    }
+
+    //! The camera, the level settings, the road camera points and the statistics with their HUD.
+    public static IRDSStatistics BuildRaceObjects(string preferredCameraView, int laps) {
+        GameObject cameraObject = new GameObject("Main Camera");
+        cameraObject.AddComponent<Camera>();
+        cameraObject.AddComponent<IRDSCarCamera>().HintText = new GameObject("HintText").AddComponent<GUIText>();
+        new GameObject("CurrentLevelSettings").AddComponent<IRDSLevelLoadVariables>().preferredCameraView = preferredCameraView;
+        GameObject roadCamera = new GameObject("RoadCamera_Pos");
+        foreach (Vector3 point in new[] { new Vector3(-20, 5, 60), new Vector3(100, 5, 230), new Vector3(260, 10, 100), new Vector3(120, 5, -70) })
+            Child(roadCamera, "RoadPoint", point);
+        IRDSStatistics stats = new GameObject("Statistics").AddComponent<IRDSStatistics>();
+        stats.minimapTexture = new GameObject("Minimap").AddComponent<GUITexture>();
+        stats.positionCounter = new GameObject("PositionCounter").AddComponent<GUIText>();
+        stats.positionLabel = new GameObject("PositionLabel").AddComponent<GUIText>();
+        stats.lapCounter = new GameObject("LapCounter").AddComponent<GUIText>();
+        stats.lapLabel = new GameObject("LapLabel").AddComponent<GUIText>();
+        stats.lapTimeText = new GameObject("LapTime").AddComponent<GUIText>();
+        stats.newLabels = new IRDSStatistics.IRDSLabels[0];
+        stats.newTextures = new IRDSStatistics.IRDSTextures[0];
+        stats.terrainSize = new Vector2(300, 300);
+        stats.defaultTotalLaps = laps;
+        return stats;
+    }
+
+    //! Puts the car on the racing line waypoint, facing the next one.
+    public static void Place(GameObject car, int waypoint) {
+        car.transform.position = IRDSWPManager.RacingLineWaypoints[waypoint].position;
+        car.transform.LookAt(IRDSWPManager.RacingLineWaypoints[waypoint + 1]);
+    }
+
+    //! The engine's call of a message on every object.
+    public static void Send(string message) {
+        foreach (GameObject go in Object.FindObjectsOfType(typeof(GameObject)))
+            go.SendMessage(message);
+    }
+
+    //! One engine frame at the fixed step: FixedUpdate, the physics step, Update and LateUpdate.
+    public static void Frame() {
+        Time.time += Step;
+        Time.deltaTime = Step;
+        Send("FixedUpdate");
+        foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
+            body.transform.position += body.velocity * Step;
+        Send("Update");
+        Send("LateUpdate");
+    }
+
+    //! The driver's part: the velocity towards the next racing line waypoint at the car's speed.
+    public static int Drive(GameObject car, int target, float speed) {
+        List<Transform> line = IRDSWPManager.RacingLineWaypoints;
+        while ((line[target].position - car.transform.position).magnitude < 4)
+            target = (target + 1) % line.Count;
+        car.transform.LookAt(line[target]);
+        car.rigidbody.velocity = (line[target].position - car.transform.position).normalized * speed;
+        return target;
+    }
+
+    static void Main() {
+        Application.isPlaying = true;
+        Screen.width = 1280;
+        Screen.height = 720;
+        IRDSWPManager manager = BuildTrack(400);
+        string[] names = { "Red", "Green", "Blue" };
+        string[] drivers = { "Alice", "Bruno", "Chen" };
+        float[] speeds = { 30, 34, 38 };
+        int[] grid = { 14, 8, 2 };
+        GameObject[] cars = new GameObject[3];
+        for (int i = 0; i < cars.Length; i++)
+            cars[i] = BuildCar("Car" + names[i], drivers[i]);
+        cars[0].GetComponent<IRDSCarControllInput>().aB = true;
+        cars[2].GetComponent<IRDSCarControllInput>().carPilot = true;
+        IRDSStatistics stats = BuildRaceObjects("ExteriorViewFar", 2);
+        IRDSCarCamera carCamera = (IRDSCarCamera)Object.FindObjectOfType(typeof(IRDSCarCamera));
+
+        // The editor's part
+        manager.WaypointsPending = true;
+        manager.ProcessTrackData();
+        List<Transform> line = IRDSWPManager.RacingLineWaypoints;
+        Console.WriteLine("Track processed: {0} racing line, {1} right and {2} left limit, {3} pit waypoints",
+                          line.Count, IRDSWPManager.RightLimitWaypoints.Count, IRDSWPManager.LeftLimitWaypoints.Count, IRDSWPManager.PitLineWaypoints.Count);
+        Console.WriteLine("Tags: {0} LFT, {1} RGT, {2} STR; pit line from waypoint {3} to {4}; lap length {5:F1} m; processed: {6}",
+                          line.Count(w => w.tag == "LFT"), line.Count(w => w.tag == "RGT"), line.Count(w => w.tag == "STR"),
+                          manager.PitStartWaypoint, manager.PitEndWaypoint, manager.SegmentDistanceFromStart1.Last(), !manager.dataNotProcessed);
+        manager.ShowWaypoints = true;
+        manager.gameObject.SendMessage("OnDrawGizmos");
+        MeshRenderer markerRenderer = manager.CenterMarkerRoot.GetComponentsInChildren<MeshRenderer>()[1];
+        Console.WriteLine("Scene view: waypoint markers shown: {0}", markerRenderer.enabled && markerRenderer.material == manager.WaypointMaterial);
+        for (int i = 0; i < cars.Length; i++)
+            Place(cars[i], grid[i]);
+
+        // Play
+        Send("Awake");
+        Send("Start");
+        int[] targets = (int[])grid.Clone();
+        int frame = 0;
+        float raceStart = 0;
+        while (!cars.All(c => c.GetComponent<IRDSCarControllerAI>().GetEndRace())) {
+            Input.anyKey = frame == 150;
+            Vector3 velocity = cars[2].rigidbody.velocity;
+            if (IRDSStatistics.GetCanRace()) {
+                if (raceStart == 0) raceStart = Time.time;
+                for (int i = 0; i < cars.Length; i++)
+                    targets[i] = Drive(cars[i], targets[i], speeds[i]);
+            }
+            Frame();
+            frame++;
+            IRDSWheel left = cars[2].GetComponent<IRDSAntiRollBar>().leftWheel, right = cars[2].GetComponent<IRDSAntiRollBar>().rightWheel;
+            float lateral = Vector3.Dot(cars[2].rigidbody.velocity - velocity, cars[2].transform.right) / Step;
+            left.dg = 0.1f + lateral * 0.002f;
+            right.dg = 0.1f - lateral * 0.002f;
+            if (frame % 50 == 0) {
+                Console.WriteLine("t={0,5:F1} {1,-6} pos {2} lap {3} {4} | {5} | {6} {7:F2} m/s, anti-roll {8:F1} N | camera on {9} fov {10:F0}",
+                                  Time.time, carCamera.HintText.enabled ? carCamera.HintText.text : "", stats.positionCounter.text, stats.lapCounter.text,
+                                  stats.lapTimeText.text, Ranking(), cars[2].name, cars[2].rigidbody.velocity.magnitude, left.de,
+                                  Describe(carCamera.Target), carCamera.GetComponent<Camera>().fieldOfView);
+            }
+            float raceSecond = raceStart == 0 ? 0 : Time.time - raceStart;
+            if (frame % 50 == 25 && raceSecond > 10 && raceSecond < 19) {
+                switch ((int)raceSecond) {
+                    case 10: carCamera.changeView(); Console.WriteLine("  changeView -> {0}, follow distance {1}", Describe(carCamera.Target), carCamera.FollowDistance); break;
+                    case 11: carCamera.changeTarget(); Console.WriteLine("  changeTarget -> {0}", Describe(carCamera.Target)); break;
+                    case 12: carCamera.changeTargetbyPosition(); Console.WriteLine("  changeTargetbyPosition -> {0}", Describe(carCamera.Target)); break;
+                    case 13: carCamera.changeTargetbyPositionBackwards(); Console.WriteLine("  changeTargetbyPositionBackwards -> {0}", Describe(carCamera.Target)); break;
+                    case 14: carCamera.ChangeToPlayerCar(); Console.WriteLine("  ChangeToPlayerCar -> {0}", Describe(carCamera.Target)); break;
+                    case 15: carCamera.ActivateRoadCamera(); Console.WriteLine("  ActivateRoadCamera -> {0}", Describe(carCamera.Target)); break;
+                    case 17: carCamera.DeactivateRoadCamera(); Console.WriteLine("  DeactivateRoadCamera -> {0}", Describe(carCamera.Target)); break;
+                }
+            }
+        }
+        for (int i = 0; i < 15; i++)
+            Frame();
+        Console.WriteLine("Final standings:");
+        foreach (string entry in RankingTexts())
+            Console.WriteLine("  " + entry);
+        Console.WriteLine("Followed car's total time: " + stats.GetCurrentCarTotalTimeString());
+    }
+
+    public static string[] RankingTexts() {
+        return Enumerable.Range(0, 3).Select(i => GameObject.Find("Driver#" + i).guiText.text).ToArray();
+    }
+
+    static string Ranking() { return string.Join("  ", RankingTexts()); }
+
+    static string Describe(Transform target) { return target.root == target ? target.name : target.root.name + "/" + target.name; }
+}
