@@ -10,6 +10,10 @@ using Object = UnityEngine.Object;
 
 public static class RaceExample {
     public const float Step = 0.02f;
+    public static readonly string[] Colours = { "Red", "Green", "Blue" };
+    public static readonly string[] Drivers = { "Alice", "Bruno", "Chen" };
+    public static readonly float[] Speeds = { 30, 34, 38 };
+    public static readonly int[] Grid = { 14, 8, 2 };
 
     //! A closed loop: the start straight north, a wide right bend, a left kink, a right bend,
     //! the back straight south over a rise, a tight right bend, and the straight west back to the start.
@@ -113,10 +117,23 @@ public static class RaceExample {
         return stats;
     }
 
-    //! Puts the car on the racing line waypoint, facing the next one.
-    public static void Place(GameObject car, int waypoint) {
-        car.transform.position = IRDSWPManager.RacingLineWaypoints[waypoint].position;
-        car.transform.LookAt(IRDSWPManager.RacingLineWaypoints[waypoint + 1]);
+    //! The race scene: the track processed as the editor does, three cars on the grid
+    //! (the first one has aB, the last one is the player's), the camera and the statistics.
+    public static GameObject[] BuildScene(int segmentCount, int laps) {
+        IRDSWPManager manager = BuildTrack(segmentCount);
+        GameObject[] cars = new GameObject[Drivers.Length];
+        for (int i = 0; i < cars.Length; i++)
+            cars[i] = BuildCar("Car" + Colours[i], Drivers[i]);
+        cars[0].GetComponent<IRDSCarControllInput>().aB = true;
+        cars[cars.Length - 1].GetComponent<IRDSCarControllInput>().carPilot = true;
+        BuildRaceObjects("ExteriorViewFar", laps);
+        manager.WaypointsPending = true;
+        manager.ProcessTrackData();
+        for (int i = 0; i < cars.Length; i++) {
+            cars[i].transform.position = IRDSWPManager.RacingLineWaypoints[Grid[i]].position;
+            cars[i].transform.LookAt(IRDSWPManager.RacingLineWaypoints[Grid[i] + 1]);
+        }
+        return cars;
     }
 
     //! The engine's call of a message on every object.
@@ -125,10 +142,19 @@ public static class RaceExample {
             go.SendMessage(message);
     }
 
-    //! One engine frame at the fixed step: FixedUpdate, the physics step, Update and LateUpdate.
-    public static void Frame() {
+    //! One frame at the fixed step: once the race is on, the drivers' part and the wheels' compression;
+    //! then the engine's: FixedUpdate, the physics step, Update and LateUpdate.
+    public static void Frame(GameObject[] cars, int[] targets) {
         Time.time += Step;
         Time.deltaTime = Step;
+        for (int i = 0; i < cars.Length && IRDSStatistics.GetCanRace(); i++) {
+            Vector3 before = cars[i].rigidbody.velocity;
+            targets[i] = Drive(cars[i], targets[i], Speeds[i]);
+            float lateral = Vector3.Dot(cars[i].rigidbody.velocity - before, cars[i].transform.right) / Step;
+            IRDSAntiRollBar antiRollBar = cars[i].GetComponent<IRDSAntiRollBar>();
+            antiRollBar.leftWheel.dg = 0.1f + lateral * 0.002f;
+            antiRollBar.rightWheel.dg = 0.1f - lateral * 0.002f;
+        }
         Send("FixedUpdate");
         foreach (Rigidbody body in Object.FindObjectsOfType(typeof(Rigidbody)))
             body.transform.position += body.velocity * Step;
@@ -136,8 +162,8 @@ public static class RaceExample {
         Send("LateUpdate");
     }
 
-    //! The driver's part: the velocity towards the next racing line waypoint at the car's speed.
-    public static int Drive(GameObject car, int target, float speed) {
+    //! The driver: the velocity towards the next racing line waypoint at the car's speed.
+    static int Drive(GameObject car, int target, float speed) {
         List<Transform> line = IRDSWPManager.RacingLineWaypoints;
         while ((line[target].position - car.transform.position).magnitude < 4)
             target = (target + 1) % line.Count;
@@ -150,22 +176,13 @@ public static class RaceExample {
         Application.isPlaying = true;
         Screen.width = 1280;
         Screen.height = 720;
-        IRDSWPManager manager = BuildTrack(400);
-        string[] names = { "Red", "Green", "Blue" };
-        string[] drivers = { "Alice", "Bruno", "Chen" };
-        float[] speeds = { 30, 34, 38 };
-        int[] grid = { 14, 8, 2 };
-        GameObject[] cars = new GameObject[3];
-        for (int i = 0; i < cars.Length; i++)
-            cars[i] = BuildCar("Car" + names[i], drivers[i]);
-        cars[0].GetComponent<IRDSCarControllInput>().aB = true;
-        cars[2].GetComponent<IRDSCarControllInput>().carPilot = true;
-        IRDSStatistics stats = BuildRaceObjects("ExteriorViewFar", 2);
+        GameObject[] cars = BuildScene(400, 2);
+        GameObject player = cars[cars.Length - 1];
+        IRDSWPManager manager = (IRDSWPManager)Object.FindObjectOfType(typeof(IRDSWPManager));
+        IRDSStatistics stats = (IRDSStatistics)Object.FindObjectOfType(typeof(IRDSStatistics));
         IRDSCarCamera carCamera = (IRDSCarCamera)Object.FindObjectOfType(typeof(IRDSCarCamera));
 
-        // The editor's part
-        manager.WaypointsPending = true;
-        manager.ProcessTrackData();
+        // The editor's part, done by BuildScene: what the processing made
         List<Transform> line = IRDSWPManager.RacingLineWaypoints;
         Console.WriteLine("Track processed: {0} racing line, {1} right and {2} left limit, {3} pit waypoints",
                           line.Count, IRDSWPManager.RightLimitWaypoints.Count, IRDSWPManager.LeftLimitWaypoints.Count, IRDSWPManager.PitLineWaypoints.Count);
@@ -176,34 +193,24 @@ public static class RaceExample {
         manager.gameObject.SendMessage("OnDrawGizmos");
         MeshRenderer markerRenderer = manager.CenterMarkerRoot.GetComponentsInChildren<MeshRenderer>()[1];
         Console.WriteLine("Scene view: waypoint markers shown: {0}", markerRenderer.enabled && markerRenderer.material == manager.WaypointMaterial);
-        for (int i = 0; i < cars.Length; i++)
-            Place(cars[i], grid[i]);
 
         // Play
         Send("Awake");
         Send("Start");
-        int[] targets = (int[])grid.Clone();
+        int[] targets = (int[])Grid.Clone();
         int frame = 0;
         float raceStart = 0;
         while (!cars.All(c => c.GetComponent<IRDSCarControllerAI>().GetEndRace())) {
             Input.anyKey = frame == 150;
-            Vector3 velocity = cars[2].rigidbody.velocity;
-            if (IRDSStatistics.GetCanRace()) {
-                if (raceStart == 0) raceStart = Time.time;
-                for (int i = 0; i < cars.Length; i++)
-                    targets[i] = Drive(cars[i], targets[i], speeds[i]);
-            }
-            Frame();
+            Frame(cars, targets);
             frame++;
-            IRDSWheel left = cars[2].GetComponent<IRDSAntiRollBar>().leftWheel, right = cars[2].GetComponent<IRDSAntiRollBar>().rightWheel;
-            float lateral = Vector3.Dot(cars[2].rigidbody.velocity - velocity, cars[2].transform.right) / Step;
-            left.dg = 0.1f + lateral * 0.002f;
-            right.dg = 0.1f - lateral * 0.002f;
+            if (raceStart == 0 && IRDSStatistics.GetCanRace())
+                raceStart = Time.time;
             if (frame % 50 == 0) {
                 Console.WriteLine("t={0,5:F1} {1,-6} pos {2} lap {3} {4} | {5} | {6} {7:F2} m/s, anti-roll {8:F1} N | camera on {9} fov {10:F0}",
                                   Time.time, carCamera.HintText.enabled ? carCamera.HintText.text : "", stats.positionCounter.text, stats.lapCounter.text,
-                                  stats.lapTimeText.text, Ranking(), cars[2].name, cars[2].rigidbody.velocity.magnitude, left.de,
-                                  Describe(carCamera.Target), carCamera.GetComponent<Camera>().fieldOfView);
+                                  stats.lapTimeText.text, string.Join("  ", RankingTexts()), player.name, player.rigidbody.velocity.magnitude,
+                                  player.GetComponent<IRDSAntiRollBar>().leftWheel.de, Describe(carCamera.Target), carCamera.GetComponent<Camera>().fieldOfView);
             }
             float raceSecond = raceStart == 0 ? 0 : Time.time - raceStart;
             if (frame % 50 == 25 && raceSecond > 10 && raceSecond < 19) {
@@ -219,18 +226,17 @@ public static class RaceExample {
             }
         }
         for (int i = 0; i < 15; i++)
-            Frame();
+            Frame(cars, targets);
         Console.WriteLine("Final standings:");
         foreach (string entry in RankingTexts())
             Console.WriteLine("  " + entry);
         Console.WriteLine("Followed car's total time: " + stats.GetCurrentCarTotalTimeString());
     }
 
+    //! The ranking: the texts of the statistics' "Driver#" objects.
     public static string[] RankingTexts() {
-        return Enumerable.Range(0, 3).Select(i => GameObject.Find("Driver#" + i).guiText.text).ToArray();
+        return Enumerable.Range(0, Drivers.Length).Select(i => GameObject.Find("Driver#" + i).guiText.text).ToArray();
     }
-
-    static string Ranking() { return string.Join("  ", RankingTexts()); }
 
     static string Describe(Transform target) { return target.root == target ? target.name : target.root.name + "/" + target.name; }
 }
