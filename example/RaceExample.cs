@@ -15,13 +15,15 @@ public static class RaceExample {
     public static readonly float[] Speeds = { 30, 34, 38 };
     public static readonly int[] Grid = { 14, 8, 2 };
 
-    //! A closed loop: the start straight north, a wide right bend, a left kink, a right bend,
-    //! the back straight south over a rise, a tight right bend, and the straight west back to the start.
+    //! A closed loop: the start straight north, a wide right bend, a left kink, right bends, the back
+    //! straight south over a rise, a tight right bend, the straight west and a right bend back to the start.
     public static readonly Vector3[] TrackMarkers = {
-        new Vector3(0, 0, 0), new Vector3(0, 0, 70), new Vector3(0, 0, 140), new Vector3(25, 0, 190),
-        new Vector3(80, 0, 200), new Vector3(130, 0, 215), new Vector3(180, 0, 215), new Vector3(220, 0, 190),
-        new Vector3(235, 4, 130), new Vector3(235, 8, 70), new Vector3(230, 4, 10), new Vector3(200, 0, -30),
-        new Vector3(150, 0, -40), new Vector3(80, 0, -45), new Vector3(30, 0, -40), new Vector3(5, 0, -20)
+        new Vector3(0, 0, 0), new Vector3(0, 0, 50), new Vector3(0, 0, 100), new Vector3(0, 0, 150),
+        new Vector3(15, 0, 195), new Vector3(55, 0, 220), new Vector3(90, 0, 255), new Vector3(140, 0, 265),
+        new Vector3(190, 0, 250), new Vector3(225, 0, 215), new Vector3(240, 0, 170), new Vector3(240, 0, 120),
+        new Vector3(240, 4, 70), new Vector3(240, 8, 20), new Vector3(240, 4, -30), new Vector3(240, 0, -80),
+        new Vector3(225, 0, -110), new Vector3(195, 0, -120), new Vector3(140, 0, -120), new Vector3(80, 0, -120),
+        new Vector3(30, 0, -120), new Vector3(5, 0, -100), new Vector3(0, 0, -50)
     };
     public static readonly Vector3[] PitMarkers = {
         new Vector3(-12, 0, 10), new Vector3(-12, 0, 50), new Vector3(-12, 0, 90), new Vector3(-12, 0, 130)
