@@ -41,7 +41,6 @@ namespace UnityEngine {
         public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
 
         public static float Distance(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y).magnitude; }
-        public override string ToString() { return string.Format("({0:F1}, {1:F1})", x, y); }
     }
 
     public struct Vector3 {

@@ -72,7 +72,6 @@ namespace UnityEngine {
         }
 
         public Transform transform { get { return (Transform)components[0]; } }
-        public GameObject gameObject { get { return this; } }
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
         public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
@@ -132,8 +131,6 @@ namespace UnityEngine {
         public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public GUIText guiText { get { return GetComponent<GUIText>(); } }
-        public GUITexture guiTexture { get { return GetComponent<GUITexture>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
         public T GetComponentInChildren<T>() where T : Component {
@@ -189,7 +186,7 @@ namespace UnityEngine {
             set { localRotation = parentTransform ? Quaternion.Inverse(parentTransform.rotation) * value : value; }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
 
