@@ -52,7 +52,7 @@ public static class RaceExample {
         return manager;
     }
 
-    public static GameObject MarkerRoot(string name, Vector3[] positions) {
+    static GameObject MarkerRoot(string name, Vector3[] positions) {
         GameObject root = new GameObject(name);
         for (int i = 0; i < positions.Length; i++) {
             GameObject marker = new GameObject("Marker_" + i);
@@ -97,7 +97,7 @@ public static class RaceExample {
     }
 
     //! The camera, the level settings, the road camera points and the statistics with their HUD.
-    public static IRDSStatistics BuildRaceObjects(string preferredCameraView, int laps) {
+    static void BuildRaceObjects(string preferredCameraView, int laps) {
         GameObject cameraObject = new GameObject("Main Camera");
         cameraObject.AddComponent<Camera>();
         cameraObject.AddComponent<IRDSCarCamera>().HintText = new GameObject("HintText").AddComponent<GUIText>();
@@ -116,7 +116,6 @@ public static class RaceExample {
         stats.newTextures = new IRDSStatistics.IRDSTextures[0];
         stats.terrainSize = new Vector2(300, 300);
         stats.defaultTotalLaps = laps;
-        return stats;
     }
 
     //! The race scene: the track processed as the editor does, three cars on the grid
