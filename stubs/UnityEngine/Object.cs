@@ -48,6 +48,7 @@ namespace UnityEngine {
             GameObject go = obj as GameObject;
             if (go == null) {
                 obj.destroyed = true;
+                ((Component)obj).gameObject.components.Remove((Component)obj);
                 return;
             }
             if (go.transform.parent) go.transform.parent.children.Remove(go.transform);
@@ -99,7 +100,7 @@ namespace UnityEngine {
 
         public T GetComponent<T>() where T : Component {
             foreach (Component c in components)
-                if (c is T && c) return (T)c;
+                if (c is T) return (T)c;
             return null;
         }
 
@@ -203,7 +204,7 @@ namespace UnityEngine {
 
         internal void Collect<T>(List<T> found) where T : Component {
             foreach (Component c in gameObject.components)
-                if (c is T && c) found.Add((T)c);
+                if (c is T) found.Add((T)c);
             foreach (Transform child in children) child.Collect(found);
         }
 
