@@ -199,31 +199,29 @@ public static class RaceExample {
         Send("Awake");
         Send("Start");
         int[] targets = (int[])Grid.Clone();
+        // A player's keys during the race, one a second from its tenth second on
+        (string name, System.Action press)[] keys = {
+            ("changeView", () => carCamera.changeView()), ("changeTarget", carCamera.changeTarget),
+            ("changeTargetbyPosition", carCamera.changeTargetbyPosition),
+            ("changeTargetbyPositionBackwards", carCamera.changeTargetbyPositionBackwards),
+            ("ChangeToPlayerCar", carCamera.ChangeToPlayerCar), ("ActivateRoadCamera", carCamera.ActivateRoadCamera),
+            (null, null), ("DeactivateRoadCamera", carCamera.DeactivateRoadCamera)
+        };
         int frame = 0;
-        float raceStart = 0;
         while (!cars.All(c => c.GetComponent<IRDSCarControllerAI>().GetEndRace())) {
             Input.anyKey = frame == 150;
             Frame(cars, targets);
             frame++;
-            if (raceStart == 0 && IRDSStatistics.GetCanRace())
-                raceStart = Time.time;
             if (frame % 50 == 0) {
                 Console.WriteLine("t={0,5:F1} {1,-6} pos {2} lap {3} {4} | {5} | {6} {7:F2} m/s, anti-roll {8:F1} N | camera on {9} fov {10:F0}",
                                   Time.time, carCamera.HintText.enabled ? carCamera.HintText.text : "", stats.positionCounter.text, stats.lapCounter.text,
                                   stats.lapTimeText.text, string.Join("  ", RankingTexts()), player.name, player.rigidbody.velocity.magnitude,
                                   player.GetComponent<IRDSAntiRollBar>().leftWheel.de, Describe(carCamera.Target), carCamera.GetComponent<Camera>().fieldOfView);
             }
-            float raceSecond = raceStart == 0 ? 0 : Time.time - raceStart;
-            if (frame % 50 == 25 && raceSecond > 10 && raceSecond < 19) {
-                switch ((int)raceSecond) {
-                    case 10: carCamera.changeView(); Console.WriteLine("  changeView -> {0}, follow distance {1}", Describe(carCamera.Target), carCamera.FollowDistance); break;
-                    case 11: carCamera.changeTarget(); Console.WriteLine("  changeTarget -> {0}", Describe(carCamera.Target)); break;
-                    case 12: carCamera.changeTargetbyPosition(); Console.WriteLine("  changeTargetbyPosition -> {0}", Describe(carCamera.Target)); break;
-                    case 13: carCamera.changeTargetbyPositionBackwards(); Console.WriteLine("  changeTargetbyPositionBackwards -> {0}", Describe(carCamera.Target)); break;
-                    case 14: carCamera.ChangeToPlayerCar(); Console.WriteLine("  ChangeToPlayerCar -> {0}", Describe(carCamera.Target)); break;
-                    case 15: carCamera.ActivateRoadCamera(); Console.WriteLine("  ActivateRoadCamera -> {0}", Describe(carCamera.Target)); break;
-                    case 17: carCamera.DeactivateRoadCamera(); Console.WriteLine("  DeactivateRoadCamera -> {0}", Describe(carCamera.Target)); break;
-                }
+            int key = (int)(Time.time - IRDSStatistics.raceStartTime) - 10;
+            if (frame % 50 == 25 && IRDSStatistics.GetCanRace() && key >= 0 && key < keys.Length && keys[key].press != null) {
+                keys[key].press();
+                Console.WriteLine("  {0} -> {1}, follow distance {2}", keys[key].name, Describe(carCamera.Target), carCamera.FollowDistance);
             }
         }
         for (int i = 0; i < 15; i++)
