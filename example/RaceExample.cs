@@ -45,8 +45,6 @@ public static class RaceExample {
         manager.processAllData = true;
         manager.ApplyBanking = true;
         manager.HasPitLane = true;
-        manager.PitStartWaypoint = segmentCount - 10;
-        manager.PitEndWaypoint = 30;
         manager.WaypointMesh = new Mesh();
         manager.WaypointMaterial = new Material(Shader.Find("Diffuse"));
         return manager;

@@ -522,6 +522,7 @@ public class IRDSWPManager : MonoBehaviour {
 		Transform[] waypointsCenter = GameObject.Find ("TrackCenter").GetComponentsInChildren<Transform>();
 		IRDSSpeedLimits[] waypointsCenterInfo = GameObject.Find ("TrackCenter").GetComponentsInChildren<IRDSSpeedLimits>();
 		IRDSMarker[] waypoints = CenterMarkerRoot.GetComponentsInChildren<IRDSMarker>();
+		Array.Sort(waypoints, compareMarkerPos);
 
 		float previousLeft,previousRight;
 		int DIST = 0;
@@ -625,6 +626,9 @@ public class IRDSWPManager : MonoBehaviour {
                     GetSegmentDistanceFromStart();
                     GetRadiusHill();
 
+                    if (!ApplyBanking) // the banking measures the segments otherwise
+                        for (int w = 0; w < RacingLineWaypoints.Count; w++)
+                            GetDistanceOfSegments(w, RacingLineWaypoints);
                     radius1 = GetRadius(RacingLineWaypoints, SegmentCount, SegmentArcLengths, SegmentChordLengths);
                     int i = 0;
                     currentWaypointLeft1 = new int[RacingLineWaypoints.Count];
@@ -645,11 +649,9 @@ public class IRDSWPManager : MonoBehaviour {
 
             if (HasPitLane)
             {
-                GetWaypointsPits();
                 IRDSMarker[] pitaux = PitMarkerRoot.GetComponentsInChildren<IRDSMarker>();
                 if (pitaux.Length > 0)
                 {
-                    radiusPit1 = GetRadius(PitLineWaypoints, PitSegmentCount, SegmentArcLengths, SegmentChordLengths);
                     PitStartWaypoint = GetNearWaytpointTrackLimit(pitaux[0].transform, RacingLineWaypoints, false);
 
                     if (PitStartWaypoint - 5 >= 0)
@@ -666,6 +668,9 @@ public class IRDSWPManager : MonoBehaviour {
                     PitEndWaypoint = GetNearWaytpointTrackLimit(pitaux[pitaux.Length - 1].transform, RacingLineWaypoints, false);
 
                 }
+                GetWaypointsPits();
+                if (pitaux.Length > 0)
+                    radiusPit1 = GetRadius(PitLineWaypoints, PitSegmentCount, SegmentArcLengths, SegmentChordLengths);
             }
 
 
@@ -873,7 +878,7 @@ public class IRDSWPManager : MonoBehaviour {
 
         RightLimitWaypoints[minIndex2].LookAt(LeftLimitWaypoints[minIndexWPC]);
 
-            float x = RightLimitWaypoints[minIndex2].rotation.eulerAngles.x;
+            float x = Mathf.DeltaAngle(0, RightLimitWaypoints[minIndex2].rotation.eulerAngles.x);
 
 		RightLimitWaypoints [minIndex2].rotation = origRot;
 		return x;

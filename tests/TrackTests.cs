@@ -7,13 +7,11 @@ using Xunit;
 public class TrackTests {
     [Fact]
     public void ProcessingMakesTheRacingLineTheTrackLimitsTheBendTagsAndThePitLine() {
-        int scenePitStart = 0;
         IRDSWPManager manager = Scene.Track(m => {
             foreach (IRDSMarker marker in m.CenterMarkerRoot.GetComponentsInChildren<IRDSMarker>()) {
                 marker.Fn.x = 0.5f;
                 marker.offset2 = new Vector2(1, 2);
             }
-            scenePitStart = m.PitStartWaypoint;
         });
         List<Transform> line = IRDSWPManager.RacingLineWaypoints;
 
@@ -32,7 +30,7 @@ public class TrackTests {
         Assert.Equal("STR", line[115].tag); // back straight
 
         Assert.Equal(manager.PitSegmentCount, IRDSWPManager.PitLineWaypoints.Count);
-        Assert.Equal(line[scenePitStart].position, IRDSWPManager.PitLineWaypoints[0].position);
+        Assert.Equal(line[manager.PitStartWaypoint].position, IRDSWPManager.PitLineWaypoints[0].position); // not the preset start
         Transform firstPitMarker = manager.PitMarkerRoot.GetComponentsInChildren<IRDSMarker>()[0].transform;
         int nearest = IRDSWPManager.GetNearWaytpointTrackLimit(firstPitMarker, line, false);
         Assert.InRange(nearest, 0, 4); // the pit starts five waypoints before, across the start line
@@ -44,16 +42,30 @@ public class TrackTests {
     [Fact]
     public void MarkersAreTakenInTheOrderOfTheirNumberNotOfTheirNameOrPlace() {
         Scene.Track(m => {
-            Transform root = m.RacingLineMarkerRoot.transform;
-            foreach (Transform marker in root.GetComponentsInChildren<Transform>().Skip(1).Reverse()) {
-                marker.parent = null;
-                marker.parent = root;
-            }
+            foreach (GameObject root in new[] { m.RacingLineMarkerRoot, m.CenterMarkerRoot })
+                foreach (Transform marker in root.GetComponentsInChildren<Transform>().Skip(1).Reverse()) {
+                    marker.parent = null;
+                    marker.parent = root.transform;
+                }
+            m.CenterMarkerRoot.GetComponentsInChildren<IRDSMarker>().First(c => c.name == "Marker_12").Fn.x = 4; // wider towards the centre marker 12
         });
 
         int perMarker = Scene.Segments / RaceExample.TrackMarkers.Length;
         for (int i = 0; i < RaceExample.TrackMarkers.Length; i++)
             Assert.True(Vector3.Distance(RaceExample.TrackMarkers[i], IRDSWPManager.RacingLineWaypoints[i * perMarker].position) < 0.01f);
+        Transform[] center = GameObject.Find("TrackCenter").GetComponentsInChildren<Transform>();
+        float[] width = center.Skip(1).Select((c, i) => Vector3.Distance(c.position, IRDSWPManager.RightLimitWaypoints[i].position)).ToArray();
+        Assert.Equal(6, width[10 * perMarker - 1], 3);
+        Assert.InRange(width[12 * perMarker - 1], 9.5f, 10);
+    }
+
+    [Fact]
+    public void WithoutBankingTheRacingLineRadiiAreTheSame() {
+        float[] banked = Scene.Track().radius1;
+        float[] level = Scene.Track(m => m.ApplyBanking = false).radius1;
+
+        Assert.All(banked, r => Assert.True(r > 0));
+        Assert.Equal(banked, level);
     }
 
     [Fact]
