@@ -50,6 +50,11 @@ public class CarAndToolsTests {
         for (int i = 1; i <= 200; i++)
             estimate = filter.Update(20 + 3 * i * 0.02f, 3, 0.02f);
         Assert.Equal(32, estimate, 1);
+
+        filter = new KalmanFilter();
+        for (int i = 0; i < 400; i++)
+            filter.Update(i % 2 == 0 ? 19.9f : 20.1f, 0, 0.02f);
+        Assert.InRange(filter.GetInnovation(), -1, 1); // the bias stays calm under the speed's noise
     }
 
     [Fact]

@@ -49,10 +49,11 @@ namespace Tools{
             estimate = estimate + gain[0] * residual;
             bias = bias + gain[1] * residual;
 
-            covariance[0, 0] = covariance[0, 0] - gain[0] * covariance[0, 0];
-            covariance[0, 1] = covariance[0, 1] - gain[0] * covariance[0, 1];
+            // the lower row first: it takes the upper row as predicted
             covariance[1, 0] = covariance[1, 0] - gain[1] * covariance[0, 0];
             covariance[1, 1] = covariance[1, 1] - gain[1] * covariance[0, 1];
+            covariance[0, 0] = covariance[0, 0] - gain[0] * covariance[0, 0];
+            covariance[0, 1] = covariance[0, 1] - gain[0] * covariance[0, 1];
             return estimate;
         }
         #endregion
