@@ -212,7 +212,7 @@ public class IRDSCarCamera : MonoBehaviour {
             FollowDistance = mCamPos[actTargetIndex, actCamIndex].followDistance;
             RotationDamping = mCamPos[actTargetIndex, actCamIndex].rotationDamping;
             HeightDamping = mCamPos[actTargetIndex, actCamIndex].heightDamping;
-			Target = mCamPos [actTargetIndex, actCamIndex].transform;			
+			Target = (mCamPos [actTargetIndex, actCamIndex].name == "ExteriorViewFar" || mCamPos [actTargetIndex, actCamIndex].name == "ExteriorViewNear") ? cars [actTargetIndex].transform : mCamPos [actTargetIndex, actCamIndex].transform;			
 			IRDSStatistics.currentCar = cars [actTargetIndex].GetComponent<IRDSCarControllerAI>();
 		}
 
@@ -231,7 +231,7 @@ public class IRDSCarCamera : MonoBehaviour {
 					FollowDistance = mCamPos[actTargetIndex, actCamIndex].followDistance;
 					RotationDamping = mCamPos[actTargetIndex, actCamIndex].rotationDamping;
 					HeightDamping = mCamPos[actTargetIndex, actCamIndex].heightDamping;
-					Target = mCamPos [actTargetIndex, actCamIndex].transform;
+					Target = (mCamPos [actTargetIndex, actCamIndex].name == "ExteriorViewFar" || mCamPos [actTargetIndex, actCamIndex].name == "ExteriorViewNear") ? cars [actTargetIndex].transform : mCamPos [actTargetIndex, actCamIndex].transform;
 					IRDSStatistics.currentCar = cars [actTargetIndex].GetComponent<IRDSCarControllerAI>();
 					return;
 				}
@@ -252,7 +252,7 @@ public class IRDSCarCamera : MonoBehaviour {
 					FollowDistance = mCamPos [actTargetIndex, actCamIndex].followDistance;
 					RotationDamping = mCamPos [actTargetIndex, actCamIndex].rotationDamping;
 					HeightDamping = mCamPos [actTargetIndex, actCamIndex].heightDamping;
-					Target = mCamPos [actTargetIndex, actCamIndex].transform;
+					Target = (mCamPos [actTargetIndex, actCamIndex].name == "ExteriorViewFar" || mCamPos [actTargetIndex, actCamIndex].name == "ExteriorViewNear") ? cars [actTargetIndex].transform : mCamPos [actTargetIndex, actCamIndex].transform;
 					IRDSStatistics.currentCar = cars [actTargetIndex].GetComponent<IRDSCarControllerAI> ();
 					return;
 				}
@@ -332,6 +332,8 @@ public class IRDSCarCamera : MonoBehaviour {
             }
             while (!mCamPos[actTargetIndex, actCamIndex])
             {
+                if (!mCamPos[actTargetIndex, 0]) // a car without camera positions: the next car
+                    actTargetIndex = actTargetIndex < cars.Count - 1 ? actTargetIndex + 1 : 0;
                 if (actCamIndex < mCamPos.GetLength(1) - 1)
                     actCamIndex++;
                 else
@@ -412,5 +414,7 @@ public class IRDSCarCamera : MonoBehaviour {
                 }
                 i++;
             }
+            if (actCamIndex >= maxViews) // a narrower grid after a removal
+                actCamIndex = 0;
         }
 }//end class

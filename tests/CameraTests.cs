@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -55,16 +56,40 @@ public class CameraTests {
         Scene.StartRace();
         Scene.Frames(15);
 
-        Camera.changeTarget();
-        Assert.Same(Scene.Cars[1].transform, Camera.Target.root);
+        Camera.changeTarget(); // in the exterior view, the car itself
+        Assert.Same(Scene.Cars[1].transform, Camera.Target);
         Assert.Same(Scene.Driver(1), IRDSStatistics.GetCurrentCar());
         Scene.Frames(1);
         Camera.changeTargetbyPosition(); // Bruno is second, Chen third
-        Assert.Same(Scene.Cars[2].transform, Camera.Target.root);
+        Assert.Same(Scene.Cars[2].transform, Camera.Target);
         Camera.changeTarget();
         Camera.ChangeToPlayerCar();
+        Assert.Same(Scene.Cars[2].transform, Camera.Target);
+        Assert.Same(Scene.Driver(2), IRDSStatistics.GetCurrentCar());
+    }
+
+    [Fact]
+    public void TheCameraPassesOverACarWithoutViewsAndKeepsAViewWhenTheWidestCarLeaves() {
+        Scene.Race(1, cars => {
+            foreach (IRDSCameraPosition view in cars[1].GetComponentsInChildren<IRDSCameraPosition>())
+                Object.DestroyImmediate(view);
+        });
+        Scene.StartRace();
+        Assert.True(Task.Run(Camera.changeTarget).Wait(5000), "changeTarget hangs");
         Assert.Same(Scene.Cars[2].transform, Camera.Target.root);
         Assert.Same(Scene.Driver(2), IRDSStatistics.GetCurrentCar());
+
+        GameObject wide = RaceExample.BuildCar("CarWhite", "Dana");
+        GameObject roof = new GameObject("Roof");
+        roof.transform.parent = wide.transform;
+        roof.AddComponent<IRDSCameraPosition>();
+        IRDSCarControllInput wideInput = wide.GetComponent<IRDSCarControllInput>();
+        Camera.AddOpponent(wideInput);
+        Camera.changeTarget(wideInput.GetInstanceID());
+        while (Camera.Target != roof.transform)
+            Camera.changeView();
+        Assert.True(Camera.RemoveOpponent(wideInput));
+        Assert.Same(Scene.Cars[0].transform, Camera.Target);
     }
 
     [Fact]
