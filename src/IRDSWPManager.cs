@@ -417,12 +417,13 @@ public class IRDSWPManager : MonoBehaviour {
                 RacingLineWaypoints[RacingLineWaypoints.Count - 1].tag = RacingLineWaypoints[0].tag;
                 GetSegmentIsCurve(RacingLineWaypoints.Count - 1);
 
+                for (int i = 0; i < RacingLineWaypoints.Count; i++)
+                    GetDistanceOfSegments(i, RacingLineWaypoints);
+
                 if (RacingLineWaypoints != null && RacingLineWaypoints.Count > 2 && ApplyBanking)
                 {
                     for (int i = 0; i < RacingLineWaypoints.Count; i++)
                     {
-                        GetDistanceOfSegments(i, RacingLineWaypoints);
-
                         Quaternion x;
                         if (RacingLineWaypoints[i].tag == "RGT")
                         {
@@ -626,9 +627,6 @@ public class IRDSWPManager : MonoBehaviour {
                     GetSegmentDistanceFromStart();
                     GetRadiusHill();
 
-                    if (!ApplyBanking) // the banking measures the segments otherwise
-                        for (int w = 0; w < RacingLineWaypoints.Count; w++)
-                            GetDistanceOfSegments(w, RacingLineWaypoints);
                     radius1 = GetRadius(RacingLineWaypoints, SegmentCount, SegmentArcLengths, SegmentChordLengths);
                     int i = 0;
                     currentWaypointLeft1 = new int[RacingLineWaypoints.Count];
