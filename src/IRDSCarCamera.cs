@@ -12,7 +12,7 @@ public class IRDSCarCamera : MonoBehaviour {
         private List<Transform> mTransforms;
         public static bool ShowInitialView = true;
 		public Transform Target;
-		private Transform frontWheelTarget;
+		private Transform startTarget;
 		public Transform CameraPivot;
 		public bool RoadCameraActive = false;
 		public float HeightOffset = 1.0f;
@@ -52,7 +52,7 @@ public class IRDSCarCamera : MonoBehaviour {
 		                                      };
 
 		private Vector3 farPoint = Vector3.zero;
-		private Vector3 localVector = new Vector3(0f, 0f, 0f);
+		private Vector3 localVector = Vector3.zero;
 		#endregion
 
         public static void SetInitialView(bool flag) {
@@ -76,7 +76,7 @@ public class IRDSCarCamera : MonoBehaviour {
 		}
 
 		public void AddOpponent(IRDSCarControllInput newOpp) {
-			if((bool)newOpp.GetDrivetrain())
+			if(newOpp.GetDrivetrain())
 				cars.Add (newOpp);
 			initializeViews();
 		}
@@ -91,24 +91,24 @@ public class IRDSCarCamera : MonoBehaviour {
 		private void Start() {
 			if(GameObject.Find("CurrentLevelSettings"))
 				mLLVars = GameObject.Find("CurrentLevelSettings").GetComponent<IRDSLevelLoadVariables>();
-			frontWheelTarget = Target;
+			startTarget = Target;
 			IRDSCarControllInput[] sceneCars = (IRDSCarControllInput[])FindObjectsOfType(typeof(IRDSCarControllInput));
 			foreach (IRDSCarControllInput c in sceneCars) {
-				if((bool)c.GetDrivetrain())
+				if(c.GetDrivetrain())
 					cars.Add(c);
 			}
 			//look where the camera should start!
-			if(!frontWheelTarget) {
+			if(!startTarget) {
 				int i = 0;
 				foreach(IRDSCarControllInput c in cars) {
-					if(c.GetComponent<IRDSCarControllInput>().aB) {
-						frontWheelTarget = c.transform;
+					if(c.aB) {
+						startTarget = c.transform;
 						actTargetIndex = i;
 					}
 					i++;
 				}
-				if(!frontWheelTarget)
-					frontWheelTarget = cars[0].transform;
+				if(!startTarget)
+					startTarget = cars[0].transform;
 			}
 
 			int FW_pos = 0;
@@ -116,7 +116,7 @@ public class IRDSCarCamera : MonoBehaviour {
 
 			frontWheel_Pos = new Transform[cars.Count];
 			foreach(IRDSCarControllInput c in cars) {
-				if((bool)(c.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>())) {
+				if(c.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>()) {
 					depthFinder = c.transform.GetComponentInChildren<IRDSObjectDepthPointFinder>();
 					frontWheel_Pos[FW_pos] = depthFinder.transform;
 				}
@@ -147,7 +147,7 @@ public class IRDSCarCamera : MonoBehaviour {
             }
             else if (!targetInitialized && !freeCamera) {
                 IRDSStatistics.raceTimer = Time.time;
-                Target = frontWheelTarget;
+                Target = startTarget;
                 IRDSStatistics.currentCar = Target.GetComponent<IRDSCarControllerAI>();
                 targetInitialized = true;
                 if (mLLVars)
