@@ -283,10 +283,10 @@ public class IRDSStatistics : MonoBehaviour
         rankingX = (Screen.width - rankingWidth * guiScale);
         rankingY = (Screen.height - rankingHeight * guiScale);
 
-        IRDSCarControllerAI[] sortedArray = FindObjectsOfType(typeof(IRDSCarControllerAI)) as IRDSCarControllerAI[];
+        IRDSCarControllerAI[] sceneDrivers = FindObjectsOfType(typeof(IRDSCarControllerAI)) as IRDSCarControllerAI[];
 
         drivers = new List<IRDSCarControllerAI>();
-        foreach (IRDSCarControllerAI item in sortedArray)
+        foreach (IRDSCarControllerAI item in sceneDrivers)
         {
            if(item.GetCarInputs().GetDrivetrain() != null) drivers.Add(item);
         }
@@ -320,7 +320,7 @@ public class IRDSStatistics : MonoBehaviour
                 {
                     countdownSeconds = startRace(countdownSeconds);
                 }
-                if ((bool)carCamera.Target)
+                if (carCamera.Target)
                 {
                     if (!guiActivated)
                     {
@@ -344,7 +344,7 @@ public class IRDSStatistics : MonoBehaviour
             if (updateElapsed > updateInterval)
             {
                 updateStartTime = TimerStart();
-                if ((bool)carCamera.Target && (bool)currentCar) GetLap();
+                if (carCamera.Target && currentCar) GetLap();
                 if (playerStatsActive) drawPlayersStats();
             }
             GetPosition();
@@ -376,11 +376,10 @@ public class IRDSStatistics : MonoBehaviour
             if (!startSource.isPlaying) startSource.Play();
             carCamera.HintText.text = goText;
             canRace = true;
-            float raceStartTimeNumber = Time.time;
-            raceStartTime = raceStartTimeNumber;
+            raceStartTime = Time.time;
             foreach (IRDSCarControllerAI player in drivers)
             {
-                player.SetStartTime(raceStartTimeNumber); //time zero for all players
+                player.SetStartTime(raceStartTime); //time zero for all players
             }
         }
         else if (sec > startCounterTime + 2)
@@ -498,7 +497,7 @@ public class IRDSStatistics : MonoBehaviour
     //! Gets total time in seconds
     public float GetCurrentCarTotalTime()
     {
-        if ((bool)currentCar)
+        if (currentCar)
         {
             return currentCar.GetTotalTime();
         }
@@ -507,7 +506,7 @@ public class IRDSStatistics : MonoBehaviour
     //! Gets total time in format hh:mm:ss:miliseconds
     public string GetCurrentCarTotalTimeString()
     {
-        if ((bool)currentCar)
+        if (currentCar)
         {
             return timeFormat(currentCar.GetTotalTime());
         }
@@ -516,7 +515,7 @@ public class IRDSStatistics : MonoBehaviour
     //! Gets end race state of the current car
     public bool GetCurrentCarEndRace()
     {
-        if ((bool)currentCar)
+        if (currentCar)
         {
            return currentCar.GetEndRace();
             
@@ -592,8 +591,7 @@ public class IRDSStatistics : MonoBehaviour
     {
         if (x.GetEndRace() && y.GetEndRace())
         {          
-            float a = x.GetTotalTime();
-            return a.CompareTo(y.GetTotalTime());
+            return x.GetTotalTime().CompareTo(y.GetTotalTime());
         }
         return x.GetPosition().CompareTo(y.GetPosition());
     }
@@ -685,7 +683,7 @@ public class IRDSStatistics : MonoBehaviour
                 player.SetPosition(player.GetPosition() + (index - drivers.Count) * 1000);
             }
 
-            if ((bool)currentCar && currentCar.GetEndRace() )
+            if (currentCar && currentCar.GetEndRace() )
             {
                 title = player.al + " - " + player.transform.name.Replace("(Clone)", "") + "  -  " + (player.GetEndRace() ? timeFormat(player.GetTotalTime()) : "...");
                
@@ -712,7 +710,7 @@ public class IRDSStatistics : MonoBehaviour
             } //draw stats
             else
             {
-                if ((bool)currentCar && player!= null && (currentCar.gameObject.GetInstanceID() == player.gameObject.GetInstanceID()))
+                if (currentCar && player!= null && (currentCar.gameObject.GetInstanceID() == player.gameObject.GetInstanceID()))
                 {
                     driverObjects[index].guiText.material.color = playerColor;
                 }
@@ -811,9 +809,9 @@ public class IRDSStatistics : MonoBehaviour
         return Time.time;
     }
     //! Gets elllapsed time
-    private float getEllapsedTime(float startTime1)
+    private float getEllapsedTime(float startTime)
     {
-        return Time.time - startTime1;
+        return Time.time - startTime;
     }
 
     //! Searches my current position
@@ -824,7 +822,7 @@ public class IRDSStatistics : MonoBehaviour
      foreach (IRDSCarControllerAI car in drivers)
      {
        
-         if ((bool)car && currentCar !=null && car.transform == currentCar.transform)
+         if (car && currentCar !=null && car.transform == currentCar.transform)
          {
              myPosition = position;
              break;
@@ -869,7 +867,7 @@ public class IRDSStatistics : MonoBehaviour
     //! Updates editors stuff
     public void EditorUpdate(Vector2 sceneScreen)
     {
-        guiScale = (float)sceneScreen.x / 1500f;
+        guiScale = sceneScreen.x / 1500f;
         screenWidth = sceneScreen.x;
         screenHeight = sceneScreen.y;
         minimapX = (sceneScreen.x - minimapWidth * guiScale);
