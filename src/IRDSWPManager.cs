@@ -176,9 +176,9 @@ public class IRDSWPManager : MonoBehaviour {
 		GameObject WaypointContainer = new GameObject ("TrackCenter");
 		WaypointContainer.transform.parent = controllerManager.transform;
 
-		Transform[] GetMeshComponents = PitMarkerRoot.GetComponentsInChildren<Transform>();
+		Transform[] pitMarkers = PitMarkerRoot.GetComponentsInChildren<Transform>();
 
-		activateMeshWaypoints(GetMeshComponents,ShowWaypoints);
+		activateMeshWaypoints(pitMarkers,ShowWaypoints);
 
         IRDSMarker[] waypoints = CenterMarkerRoot.GetComponentsInChildren<IRDSMarker> ();
 		if (waypoints.Length >2) {
@@ -264,17 +264,16 @@ public class IRDSWPManager : MonoBehaviour {
         GetTrackLimits();
 
 		bool generateRace = true;
-		IRDSSpeedLimits[] WaypointContainer2Component = new IRDSSpeedLimits[0];
+		IRDSSpeedLimits[] PreviousSpeedLimits = new IRDSSpeedLimits[0];
 		
 		if (GameObject.Find ("RacingLine")) {
 			generateRace = false;
-			WaypointContainer2Component = new IRDSSpeedLimits[GameObject.Find ("RacingLine").GetComponentsInChildren<IRDSSpeedLimits>().Length];
-			WaypointContainer2Component = GameObject.Find ("RacingLine").GetComponentsInChildren<IRDSSpeedLimits> ();
+			PreviousSpeedLimits = GameObject.Find ("RacingLine").GetComponentsInChildren<IRDSSpeedLimits> ();
 
 		} 
 		DestroyImmediate (GameObject.Find ("RacingLine"));
-		GameObject WaypointContainer2 = new GameObject ("RacingLine");
-		WaypointContainer2.transform.parent = controllerManager.transform;
+		GameObject RacingLineContainer = new GameObject ("RacingLine");
+		RacingLineContainer.transform.parent = controllerManager.transform;
 
 
 
@@ -323,14 +322,14 @@ public class IRDSWPManager : MonoBehaviour {
                 ControlPoints[ControlPoints.Length - 1] = waypoints[waypoints.Length - 1].transform.position;
 
             }
-			createPoints (SegmentCount, ControlPoints, WaypointContainer2.transform, true);
+			createPoints (SegmentCount, ControlPoints, RacingLineContainer.transform, true);
 
 			if (!generateRace) {
 				IRDSSpeedLimits[] CenterWaypointReference = GameObject.Find ("RacingLine").GetComponentsInChildren<IRDSSpeedLimits> ();
 
-				if (WaypointContainer2Component.Length != 0) {
-					for (int i = 0; i < WaypointContainer2Component.Length && i < CenterWaypointReference.Length; i++) {
-						CenterWaypointReference [i].Hj = WaypointContainer2Component [i].Hj;
+				if (PreviousSpeedLimits.Length != 0) {
+					for (int i = 0; i < PreviousSpeedLimits.Length && i < CenterWaypointReference.Length; i++) {
+						CenterWaypointReference [i].Hj = PreviousSpeedLimits [i].Hj;
 					}
 				}
 			}
@@ -424,28 +423,28 @@ public class IRDSWPManager : MonoBehaviour {
                 {
                     for (int i = 0; i < RacingLineWaypoints.Count; i++)
                     {
-                        Quaternion x;
+                        Quaternion bankedRotation;
                         if (RacingLineWaypoints[i].tag == "RGT")
                         {
-                            x = Quaternion.Euler(RacingLineWaypoints[i].rotation.eulerAngles.x,
+                            bankedRotation = Quaternion.Euler(RacingLineWaypoints[i].rotation.eulerAngles.x,
                                                                  RacingLineWaypoints[i].rotation.eulerAngles.y,
-                                                                 Mathf.Abs((float)GetBankedAngle(RacingLineWaypoints[i])) * -1);
+                                                                 Mathf.Abs(GetBankedAngle(RacingLineWaypoints[i])) * -1);
 
                         }
                         else if (RacingLineWaypoints[i].tag == "STR")
                         {
-                            x = Quaternion.Euler(RacingLineWaypoints[i].rotation.eulerAngles.x,
+                            bankedRotation = Quaternion.Euler(RacingLineWaypoints[i].rotation.eulerAngles.x,
                                                                 RacingLineWaypoints[i].rotation.eulerAngles.y,
                                                                 0);
 
                         }
                         else
                         {
-                            x = Quaternion.Euler(RacingLineWaypoints[i].rotation.eulerAngles.x,
+                            bankedRotation = Quaternion.Euler(RacingLineWaypoints[i].rotation.eulerAngles.x,
                                                                 RacingLineWaypoints[i].rotation.eulerAngles.y,
-                                                                Mathf.Abs((float)GetBankedAngle(RacingLineWaypoints[i])));
+                                                                Mathf.Abs(GetBankedAngle(RacingLineWaypoints[i])));
                         }
-                        RacingLineWaypoints[i].rotation = x;
+                        RacingLineWaypoints[i].rotation = bankedRotation;
 
                     }
 
@@ -513,12 +512,12 @@ public class IRDSWPManager : MonoBehaviour {
 
 
 		DestroyImmediate (GameObject.Find ("trackLimitRight"));
-		GameObject WaypointContainer2 = new GameObject ("trackLimitRight");
-		WaypointContainer2.transform.parent = controllerManager.transform;
+		GameObject RightLimitContainer = new GameObject ("trackLimitRight");
+		RightLimitContainer.transform.parent = controllerManager.transform;
 
 		DestroyImmediate (GameObject.Find ("trackLimitLeft"));
-		GameObject WaypointContainer3 = new GameObject ("trackLimitLeft");
-		WaypointContainer3.transform.parent = controllerManager.transform;
+		GameObject LeftLimitContainer = new GameObject ("trackLimitLeft");
+		LeftLimitContainer.transform.parent = controllerManager.transform;
 
 		Transform[] waypointsCenter = GameObject.Find ("TrackCenter").GetComponentsInChildren<Transform>();
 		IRDSSpeedLimits[] waypointsCenterInfo = GameObject.Find ("TrackCenter").GetComponentsInChildren<IRDSSpeedLimits>();
@@ -526,7 +525,7 @@ public class IRDSWPManager : MonoBehaviour {
 		Array.Sort(waypoints, compareMarkerPos);
 
 		float previousLeft,previousRight;
-		int DIST = 0;
+		int nextMarker = 0;
 		float segDistLeft;
 		float segDistRight;
 		int endSegment;
@@ -538,11 +537,11 @@ public class IRDSWPManager : MonoBehaviour {
 
 
 
-				DIST = waypointsCenterInfo [i - 1].HK + 1;
-				if (DIST < 0) {
-					DIST = 0;
+				nextMarker = waypointsCenterInfo [i - 1].HK + 1;
+				if (nextMarker < 0) {
+					nextMarker = 0;
 				}
-				endSegment = DIST;
+				endSegment = nextMarker;
 				if (endSegment > waypoints.Length - 1) {
 					endSegment = 0;
 				}
@@ -554,12 +553,12 @@ public class IRDSWPManager : MonoBehaviour {
 
 				GameObject WaypointRight = new GameObject ("Waypoint_" + i);
 				WaypointRight.transform.position = waypointsCenter [i].position + waypointsCenter [i].right * ((controllerManager.Ff / 2) + segDistLeft);
-				WaypointRight.transform.parent = WaypointContainer2.transform;
+				WaypointRight.transform.parent = RightLimitContainer.transform;
 
 
 				GameObject WaypointLeft = new GameObject ("Waypoint_" + i);
 				WaypointLeft.transform.position = waypointsCenter [i].position + -waypointsCenter [i].right * ((controllerManager.Ff / 2) + segDistRight);
-				WaypointLeft.transform.parent = WaypointContainer3.transform;
+				WaypointLeft.transform.parent = LeftLimitContainer.transform;
 			}
 
 
@@ -684,9 +683,9 @@ public class IRDSWPManager : MonoBehaviour {
             int i = 0;
             Gizmos.color = Color.red;
 
-            Transform[] waypointsCenter = RacingLineMarkerRoot.GetComponentsInChildren<Transform>();
-            Transform[] waypointsCenterRight = BoundaryRoot.GetComponentsInChildren<Transform>();
-            Transform[] waypointsCenterLeft = PitMarkerRoot.GetComponentsInChildren<Transform>();
+            Transform[] racingLineMarkers = RacingLineMarkerRoot.GetComponentsInChildren<Transform>();
+            Transform[] boundaryMarkers = BoundaryRoot.GetComponentsInChildren<Transform>();
+            Transform[] pitMarkers = PitMarkerRoot.GetComponentsInChildren<Transform>();
             Transform[] waypointsRacingLine = GameObject.Find("RacingLine").GetComponentsInChildren<Transform>();
             Transform[] waypointsTrackLimitRight = GameObject.Find("trackLimitRight").GetComponentsInChildren<Transform>();
             Transform[] waypointsTrackLimitLeft = GameObject.Find("trackLimitLeft").GetComponentsInChildren<Transform>();
@@ -772,16 +771,16 @@ public class IRDSWPManager : MonoBehaviour {
 
 
             // Waypoints with Mesh
-            activateMeshWaypoints(waypointsCenter, ShowWaypoints);
-            activateMeshWaypoints(waypointsCenterLeft, ShowWaypoints);
-            activateMeshWaypoints(waypointsCenterRight, ShowWaypoints);
+            activateMeshWaypoints(racingLineMarkers, ShowWaypoints);
+            activateMeshWaypoints(pitMarkers, ShowWaypoints);
+            activateMeshWaypoints(boundaryMarkers, ShowWaypoints);
             activateMeshWaypoints(CenterMarkerRoot.GetComponentsInChildren<Transform>(), ShowWaypoints);
             if (ExtraRoots.Length != 0)
             {
-                foreach (Transform go in ExtraRoots)
+                foreach (Transform root in ExtraRoots)
                 {
-                    Transform[] transformest = go.GetComponentsInChildren<Transform>();
-                    activateMeshWaypoints(transformest, ShowWaypoints);
+                    Transform[] rootTransforms = root.GetComponentsInChildren<Transform>();
+                    activateMeshWaypoints(rootTransforms, ShowWaypoints);
                 }
             }
 
@@ -847,38 +846,38 @@ public class IRDSWPManager : MonoBehaviour {
 
 		float magnitude = float.MaxValue;
 		float magnitudeTemp = 0;
-		int minIndexWPC = 0;
+		int minIndexLeft = 0;
 		for (int i = 0; i < LeftLimitWaypoints.Count; i++) {
-			Vector3 relativePointWPC = waypoint.InverseTransformPoint(LeftLimitWaypoints[i].position);
-			magnitudeTemp = relativePointWPC.magnitude;
+			Vector3 relativePoint = waypoint.InverseTransformPoint(LeftLimitWaypoints[i].position);
+			magnitudeTemp = relativePoint.magnitude;
 			if (magnitudeTemp < magnitude && magnitudeTemp >= 0) {
 				magnitude = magnitudeTemp;
-				minIndexWPC = i;
+				minIndexLeft = i;
 				
 			}
 
 		}
 		magnitude = float.MaxValue;
-		int minIndex2 = 0;
+		int minIndexRight = 0;
 		for (int i = 0; i < RightLimitWaypoints.Count; i++) {
 			Vector3 relativePoint = waypoint.InverseTransformPoint(RightLimitWaypoints [i].position);
 			magnitudeTemp = relativePoint.magnitude;
 			if (magnitudeTemp < magnitude) {
 				magnitude = magnitudeTemp;
-				minIndex2 = i;
+				minIndexRight = i;
 
 			}
 
 		}
 
-        Quaternion origRot = RightLimitWaypoints[minIndex2].rotation;
+        Quaternion origRot = RightLimitWaypoints[minIndexRight].rotation;
 
 
-        RightLimitWaypoints[minIndex2].LookAt(LeftLimitWaypoints[minIndexWPC]);
+        RightLimitWaypoints[minIndexRight].LookAt(LeftLimitWaypoints[minIndexLeft]);
 
-            float x = Mathf.DeltaAngle(0, RightLimitWaypoints[minIndex2].rotation.eulerAngles.x);
+            float x = Mathf.DeltaAngle(0, RightLimitWaypoints[minIndexRight].rotation.eulerAngles.x);
 
-		RightLimitWaypoints [minIndex2].rotation = origRot;
+		RightLimitWaypoints [minIndexRight].rotation = origRot;
 		return x;
 	}
 
@@ -886,7 +885,7 @@ public class IRDSWPManager : MonoBehaviour {
     {
         float magnitude = float.MaxValue;
         float magnitudeTemp = 0;
-        int minIndex2 = 0;
+        int minIndex = 0;
         for (int i = 0; i < waypointTrackLimit.Count - 1; i++)
         {
             Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].position);
@@ -902,12 +901,12 @@ public class IRDSWPManager : MonoBehaviour {
             if (magnitudeTemp < magnitude && dot > 0.9f)
             {
                 magnitude = magnitudeTemp;
-                minIndex2 = i;
+                minIndex = i;
 
             }
 
         }
-        return minIndex2;
+        return minIndex;
 
     }
 
@@ -915,7 +914,7 @@ public class IRDSWPManager : MonoBehaviour {
     {
         float magnitude = float.MaxValue;
         float magnitudeTemp = 0;
-        int minIndex2 = 0;
+        int minIndex = 0;
         for (int i = 0; i < waypointTrackLimit.Count - 1; i++)
         {
             Vector3 relativePoint = waypoint.InverseTransformPoint(waypointTrackLimit[i].transform.position);
@@ -923,12 +922,12 @@ public class IRDSWPManager : MonoBehaviour {
             if (magnitudeTemp < magnitude)
             {
                 magnitude = magnitudeTemp;
-                minIndex2 = i;
+                minIndex = i;
 
             }
 
         }
-        return minIndex2;
+        return minIndex;
 
     }
 
@@ -1196,33 +1195,30 @@ public class IRDSWPManager : MonoBehaviour {
 
         radiusPit1 = new float[PitSegmentCount];
 
-        Transform[] GetMeshComponents = PitMarkerRoot.GetComponentsInChildren<Transform>();
-        if (GetMeshComponents.Length > 2)
+        Transform[] pitMarkers = PitMarkerRoot.GetComponentsInChildren<Transform>();
+        if (pitMarkers.Length > 2)
         {
-            for (int i = 1; i < GetMeshComponents.Length; i++)
+            for (int i = 1; i < pitMarkers.Length; i++)
             {
 
-                if (i + 1 < GetMeshComponents.Length)
+                if (i + 1 < pitMarkers.Length)
                 {
-                    GetMeshComponents[i].transform.LookAt(GetMeshComponents[i + 1]);
+                    pitMarkers[i].transform.LookAt(pitMarkers[i + 1]);
                 }
             }
-            int Imin = PitStartWaypoint;
-            int Imax = PitEndWaypoint;
-            int Isegments = PitSegmentCount;
-            ControlPoints = new Vector3[GetMeshComponents.Length + 2];
+            ControlPoints = new Vector3[pitMarkers.Length + 2];
 
-            for (int i = 0; i < GetMeshComponents.Length - 1; i++)
+            for (int i = 0; i < pitMarkers.Length - 1; i++)
             {
-                ControlPoints[i + 1] = GetMeshComponents[i].position;
+                ControlPoints[i + 1] = pitMarkers[i].position;
             }
 
 
-            ControlPoints[0] = RacingLineWaypoints[Imin].position;
-            ControlPoints[1] = RacingLineWaypoints[Imin].position;
-            ControlPoints[ControlPoints.Length - 1] = RacingLineWaypoints[Imax].position;
-            ControlPoints[ControlPoints.Length - 2] = RacingLineWaypoints[Imax].position;
-            createPoints(Isegments, ControlPoints, WaypointContainer.transform, false);
+            ControlPoints[0] = RacingLineWaypoints[PitStartWaypoint].position;
+            ControlPoints[1] = RacingLineWaypoints[PitStartWaypoint].position;
+            ControlPoints[ControlPoints.Length - 1] = RacingLineWaypoints[PitEndWaypoint].position;
+            ControlPoints[ControlPoints.Length - 2] = RacingLineWaypoints[PitEndWaypoint].position;
+            createPoints(PitSegmentCount, ControlPoints, WaypointContainer.transform, false);
 
             Transform[] CenterWaypointReference2 = WaypointContainer.GetComponentsInChildren<Transform>();
             PitLineWaypoints = new List<Transform>();
@@ -1243,7 +1239,7 @@ public class IRDSWPManager : MonoBehaviour {
                 }
 
             }
-            PitLineWaypoints[PitLineWaypoints.Count - 1].transform.LookAt(RacingLineWaypoints[Imax]);
+            PitLineWaypoints[PitLineWaypoints.Count - 1].transform.LookAt(RacingLineWaypoints[PitEndWaypoint]);
             PitLineWaypoints[0].transform.LookAt(PitLineWaypoints[1]);
 
             SegmentArcLengths = new float[PitSegmentCount];
@@ -1260,19 +1256,15 @@ public class IRDSWPManager : MonoBehaviour {
     }
     private void createPoints(int numSegments, Vector3[] pts, Transform parent, bool addComponent)
     {
-        Vector3[] newWaypoints = new Vector3[numSegments];
-        int preIndex = 0;
         for (int i = 0; i < numSegments; i++)
         {
             float t = (float)i / (float)numSegments;
 
             int waypointIndex = Mathf.Min(Mathf.FloorToInt(t * (float)(pts.Length - 3)), pts.Length - 3 - 1);
 
-            newWaypoints[i] = Interp(t, pts);
-
             GameObject waypointA = new GameObject("Waypoint_" + i);
 
-            waypointA.transform.position = newWaypoints[i];
+            waypointA.transform.position = Interp(t, pts);
             if (parent)
             {
                 waypointA.transform.parent = parent;
@@ -1282,15 +1274,13 @@ public class IRDSWPManager : MonoBehaviour {
                 waypointA.AddComponent<IRDSSpeedLimits>();
 
                 waypointA.GetComponent<IRDSSpeedLimits>().HK = waypointIndex;
-                waypointA.GetComponent<IRDSSpeedLimits>().Hk = preIndex;
+                waypointA.GetComponent<IRDSSpeedLimits>().Hk = i;
             }
-            preIndex++;
         }
 
     }
     private void createPoints(int numSegments, Vector3[] pts, Transform parent, bool addComponent, IRDSMarker[] originalWP)
     {
-        Vector3[] newWaypoints = new Vector3[numSegments];
         int preIndex = 0;
         int j = 0;
         for (int i = 0; i < numSegments; i++)
@@ -1304,10 +1294,8 @@ public class IRDSWPManager : MonoBehaviour {
 
 			}
 
-			newWaypoints [i] = Interp (t, pts);
-
 			GameObject waypointA = new GameObject ("Waypoint_"+i);
-			waypointA.transform.position = newWaypoints [i];
+			waypointA.transform.position = Interp (t, pts);
 		if (parent) {
 			waypointA.transform.parent = parent;
 		}
